@@ -231,6 +231,7 @@ namespace TempMatchApp
         {
             var ret = OpenCV.CvTemplateMatching(FilePath, template, threshold, out Rectangle rectangle);
             ResRect = rectangle;
+            Flag |= ret ? 0x210 : 0x200;
             return ret;
         }
         #endregion
@@ -269,6 +270,7 @@ namespace TempMatchApp
                 int sx = item.ResX - tx;
                 int sy = item.ResY - rx;
                 item.CropRect = new Rectangle(sx, sy, w, h);
+                item.Flag |= 0x400;
             }
         }
         #endregion

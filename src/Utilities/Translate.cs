@@ -22,6 +22,11 @@ namespace Utilities
             }
         }
 
+        /// <summary>
+        /// The translation service's address, which GetUrl posts to.
+        /// </summary>
+        public static string Domain { get; set; } = "https://translate.google.co.jp";
+
         private static Dictionary<string, string> cacheDict;
         private static Dictionary<string, string> langDict;
 
@@ -1053,7 +1058,7 @@ namespace Utilities
             string rt = "c";
             string hl = "ja";
             string code = getTxt(6);
-            string domain = "https://translate.google.co.jp";
+            string domain = Domain;
             string bld = getDate();
             string reqid = getNum(8);
             return $"{domain}/_/TranslateWebserverUi/data/batchexecute" +
