@@ -26,6 +26,8 @@ namespace UtilitiesExample
                 Console.WriteLine($"GetChecked: {Convert.ToString(bits, 2)}");
                 General.SetChecked(list, 0b010);
                 Console.WriteLine($"SetChecked(010): {string.Join(", ", General.GetCheckedObjs(list))}");
+                General.SetDoubleBuffered(list);
+                Console.WriteLine("SetDoubleBuffered: done");
             }
             #endregion
 
@@ -54,7 +56,7 @@ namespace UtilitiesExample
                 Translate.Domain = server.Url;
                 var translate = new Translate() { DstLang = "fr" };
                 Console.WriteLine("GetTransText:");
-                Console.WriteLine(translate.GetTransText("Title\nThe first line.\nThe second line.\nEnd"));
+                Console.WriteLine(translate.GetTransText("Title\nThe body line.\nEnd"));
                 Console.WriteLine("GetTransText2:");
                 Console.WriteLine(translate.GetTransText2("●Greeting\nHello.\n●Farewell\nGoodbye.\n■"));
             }

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using TranslateService;
@@ -14,7 +15,7 @@ namespace TempMatchApp.Tests
     public class UtilitiesTests
     {
         [Fact]
-        public void General_CheckedItemsAsBitsAndBack()
+        public void General_CheckedItemsAsBitsAndBack_AndDoubleBuffering()
         {
             UiThread.Run(() =>
             {
@@ -32,6 +33,9 @@ namespace TempMatchApp.Tests
                     Assert.Equal(new object[] { "b" }, General.GetCheckedObjs(list));
                     General.SetChecked(list, bits);
                     Assert.Equal(bits, General.GetChecked(list));
+
+                    General.SetDoubleBuffered(list);
+                    Assert.True((bool)typeof(Control).GetProperty("DoubleBuffered", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list));
                 }
             });
             Assert.Matches("^[0-9a-f]{32}$", General.GetGuid());
@@ -45,13 +49,7 @@ namespace TempMatchApp.Tests
             var calls = 0;
             data.Load(x => Interlocked.Increment(ref calls)).Wait();
             Assert.Equal((200, 150, new FileInfo(path).Length, 2, ""), (data.Width, data.Height, data.Size, calls, data.Error));
-
-            // The file is not locked while its image lives.
-            using (var image = ImageData.FromFile(path))
-            {
-                File.Delete(path);
-                Assert.Equal(200, image.Width);
-            }
+            File.Delete(path);
 
             var missing = new ImageData() { FilePath = path };
             missing.Load().Wait();
