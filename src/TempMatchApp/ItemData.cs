@@ -363,21 +363,22 @@ namespace TempMatchApp
         #endregion
 
         /// <summary>
-        /// Any existing output is deleted first, so the file at path is always newly written.
+        /// Any existing output is deleted once the source has been read, so the file at path is
+        /// always newly written, even when it is the source itself.
         /// Formats other than BMP, GIF, TIFF and PNG go through the JPEG encoder with the quality
         /// setting.
         /// </summary>
         public void SaveImage(string dir, SettingData data)
         {
             var path = GetFilePath(dir);
-            if (File.Exists(path))
-                File.Delete(path);
             var imageFormat = (stgs.Format == "BMP") ? ImageFormat.Bmp :
                               (stgs.Format == "GIF") ? ImageFormat.Gif :
                               (stgs.Format == "TIFF") ? ImageFormat.Tiff :
                               (stgs.Format == "PNG") ? ImageFormat.Png : null as ImageFormat;
             using (var image = GetImage(data))
             {
+                if (File.Exists(path))
+                    File.Delete(path);
                 if (imageFormat != null)
                 {
                     image.Save(path, imageFormat);
@@ -422,11 +423,13 @@ namespace TempMatchApp
         /// </summary>
         public void FillRegion(Graphics g, SettingData data, Color color)
         {
-            var region = new Region(new Rectangle(0, 0, data.Width, data.Height));
-            region.Exclude(data.Fill);
-            using (var brush = new SolidBrush(color))
+            using (var region = new Region(new Rectangle(0, 0, data.Width, data.Height)))
             {
-                g.FillRegion(brush, region);
+                region.Exclude(data.Fill);
+                using (var brush = new SolidBrush(color))
+                {
+                    g.FillRegion(brush, region);
+                }
             }
         }
         #endregion

@@ -64,8 +64,8 @@ namespace TempMatchApp
         /// <returns></returns>
         public static bool CvTemplateMatching(Bitmap target_image, Bitmap rect_image, double threshold, out Rectangle res_rectangle)
         {
-            using (Mat target_image_mat = target_image.ToMat())     //相手の画像
-            using (Mat rect_image_mat = rect_image.ToMat())         //自分の画像
+            using (Mat target_image_mat = ToBgrMat(target_image))   //相手の画像
+            using (Mat rect_image_mat = ToBgrMat(rect_image))       //自分の画像
                 return CvTemplateMatching(target_image_mat, rect_image_mat, threshold, out res_rectangle);
         }
 
@@ -79,10 +79,10 @@ namespace TempMatchApp
         /// <returns></returns>
         public static bool CvTemplateMatching(String target_image_file, Bitmap rect_image, double threshold, out Rectangle res_rectangle)
         {
-            // Unchanged keeps the file's own channel count and depth. MatchTemplate needs the
-            // image and template to have the same type, so both sources must decode alike.
-            using (Mat target_image_mat = new Mat(target_image_file, ImreadModes.Unchanged))      //相手の画像        
-            using (Mat rect_image_mat = rect_image.ToMat())                                     //自分の画像
+            // MatchTemplate needs the image and template to have the same type, so both sources
+            // decode alike: Color reads any file as three 8-bit channels (BGR), as ToBgrMat gives.
+            using (Mat target_image_mat = new Mat(target_image_file, ImreadModes.Color))          //相手の画像        
+            using (Mat rect_image_mat = ToBgrMat(rect_image))                                   //自分の画像
                 return CvTemplateMatching(target_image_mat, rect_image_mat, threshold, out res_rectangle);
         }
 
@@ -96,8 +96,8 @@ namespace TempMatchApp
         /// <returns></returns>
         public static bool CvTemplateMatching(Bitmap target_image, String rect_image_file, double threshold, out Rectangle res_rectangle)
         {
-            using (Mat target_image_mat = target_image.ToMat())                             //相手の画像        
-            using (Mat rect_image_mat = new Mat(rect_image_file, ImreadModes.Unchanged))    //自分の画像
+            using (Mat target_image_mat = ToBgrMat(target_image))                           //相手の画像        
+            using (Mat rect_image_mat = new Mat(rect_image_file, ImreadModes.Color))        //自分の画像
                 return CvTemplateMatching(target_image_mat, rect_image_mat, threshold, out res_rectangle);
         }
 
@@ -111,12 +111,21 @@ namespace TempMatchApp
         /// <returns></returns>
         public static bool CvTemplateMatching(String target_image_file, String rect_image_file, double threshold, out Rectangle res_rectangle)
         {
-            using (Mat target_image_mat = new Mat(target_image_file, ImreadModes.Unchanged))
-            using (Mat rect_image_mat = new Mat(rect_image_file, ImreadModes.Unchanged))
+            using (Mat target_image_mat = new Mat(target_image_file, ImreadModes.Color))
+            using (Mat rect_image_mat = new Mat(rect_image_file, ImreadModes.Color))
                 return CvTemplateMatching(target_image_mat, rect_image_mat, threshold, out res_rectangle);
         }
 
 
+
+        /// <summary>
+        /// Bitmap を 3 チャンネル (BGR) の Mat に変換する。32bpp の Bitmap はアルファを落とす。
+        /// </summary>
+        private static Mat ToBgrMat(Bitmap bmp)
+        {
+            using (Mat mat = bmp.ToMat())
+                return mat.Channels() == 4 ? mat.CvtColor(ColorConversionCodes.BGRA2BGR) : mat.Clone();
+        }
 
         /// <summary>
         /// 指定した場所を表示する

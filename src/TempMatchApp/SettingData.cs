@@ -275,11 +275,8 @@ namespace TempMatchApp
             var target = msg;
             for (int i = 0; i < fromLines.Length && i < toLines.Length; i++)
             {
-                var fromOne = fromLines[i];
-                // Only parentheses and brackets are escaped, so other regex characters in a
-                // language line still act as pattern syntax.
-                fromOne = fromOne.Replace("(", "\\(").Replace(")", "\\)");
-                fromOne = fromOne.Replace("[", "\\[").Replace("]", "\\]");
+                // Every regex character in a language line is escaped, so it matches as written.
+                var fromOne = Regex.Escape(fromLines[i]);
                 // Unlike GetText, the match is not anchored, so a phrase is replaced wherever it
                 // appears in the message. Later lines then see the text already replaced by
                 // earlier ones.
@@ -406,9 +403,7 @@ namespace TempMatchApp
             var target = msg;
             for (int i = 0; i < fromLines.Length && i < toLines.Length; i++)
             {
-                var fromOne = fromLines[i];
-                fromOne = fromOne.Replace("(", "\\(").Replace(")", "\\)");
-                fromOne = fromOne.Replace("[", "\\[").Replace("]", "\\]");
+                var fromOne = Regex.Escape(fromLines[i]);
                 // The whole text must match a source line. Leading spaces or colons, and trailing
                 // spaces, colons, digits or dots, are kept. For example, "  Width: 12" becomes "
                 // " + translation + ": 12".

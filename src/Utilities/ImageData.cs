@@ -133,10 +133,12 @@ namespace Utilities
             // image lives.
             using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
-                // GDI+ may need the source stream for the whole life of the image, and this stream
-                // is closed on return, so some formats can fail when the image is drawn or saved
-                // later.
-                return Image.FromStream(fs);
+                // GDI+ may need the source stream for the whole life of the image, so the image
+                // reads from a copy in memory that stays open with it.
+                var ms = new MemoryStream();
+                fs.CopyTo(ms);
+                ms.Position = 0;
+                return Image.FromStream(ms);
             }
         }
 
@@ -232,17 +234,15 @@ namespace Utilities
                 FileAccess.Read))
             {
                 // 非同期でメモリに読み込む
-                using (var ms = new MemoryStream())
-                {
-                    await fs.CopyToAsync(ms);
-                    // Rewinds the buffer that CopyToAsync left at its end so the decoder reads
-                    // from the start.
-                    ms.Position = 0;
+                var ms = new MemoryStream();
+                await fs.CopyToAsync(ms);
+                // Rewinds the buffer that CopyToAsync left at its end so the decoder reads
+                // from the start.
+                ms.Position = 0;
 
-                    // The MemoryStream is disposed on return, so this image has the same
-                    // stream-lifetime limits as FromFile.
-                    return Image.FromStream(ms);
-                }
+                // The MemoryStream is left open, because the image may read it again for as
+                // long as it lives.
+                return Image.FromStream(ms);
             }
         }
 

@@ -10,7 +10,7 @@ namespace Utilities
 {
     public class Translate
     {
-        public string SrcLang { get; set; } = "jp";
+        public string SrcLang { get; set; } = "ja";
         public string DstLang { get; set; } = "en";
         public string SrcText { get; set; } = string.Empty;
         public string DstText { get; set; } = string.Empty;
@@ -102,7 +102,7 @@ namespace Utilities
                 ["my"] = "ビルマ語",
                 ["ca"] = "カタラン語",
                 ["km"] = "カンボジア語",
-                ["zh"] = "中国語 (繁体)",
+                ["zh-TW"] = "中国語 (繁体)",
                 ["co"] = "コルシカ語",
                 ["hr"] = "クロアチア語",
                 ["cs"] = "チェコ語",
@@ -938,11 +938,13 @@ namespace Utilities
         {
             try
             {
-                if (cacheDict.ContainsKey(DstLang))
+                // The cache keeps each text's translation per target language.
+                string key = $"{DstLang}:{src}";
+                if (cacheDict.ContainsKey(key))
                 {
                     if (useCache)
                     {
-                        return cacheDict[DstLang];
+                        return cacheDict[key];
                     }
                 }
                 string dst = GetTransText1(src);
@@ -950,7 +952,7 @@ namespace Utilities
                 {
                     if (useCache)
                     {
-                        cacheDict[DstLang] = dst;
+                        cacheDict[key] = dst;
                     }
                 }
                 return dst;
@@ -981,7 +983,7 @@ namespace Utilities
                 string src = Escape(match.Value);
                 string dst = GetTransTextB(src, DstLang);
                 dst = Unescape(dst);
-                text = text.Replace(src, dst);
+                text = text.Replace(match.Value.Trim('\r', '\n'), dst);
             }
             return text;
         }
@@ -1071,6 +1073,7 @@ namespace Utilities
         {
             text = text.Trim('\r', '\n');
             text = text.Replace("\r\n", "\n");
+            text = text.Replace("\\", "\\\\\\\\");
             text = text.Replace("\t", "@TAB@");
             text = text.Replace("\"", "\\\\\\\"");
             return text;
@@ -1080,6 +1083,7 @@ namespace Utilities
         {
             text = text.Replace("\\\\n", "\r\n");
             text = text.Replace("\\\\\\\"", "\"");
+            text = text.Replace("\\\\\\\\", "\\\\");
             text = text.Replace("@TAB@", "\t");
             text = text.Replace("\\\\u", "\\u");
             text = Regex.Unescape(text);
@@ -1093,8 +1097,14 @@ namespace Utilities
                 return text;
             }
             Match match = Regex.Match(text, "^.+?\r?\n((?:.|\n)+?)\r?\n.+?$");
+            // A text of one or two lines has no middle to set between the source's first and
+            // last lines, so its translation is kept whole.
+            if (!match.Success)
+            {
+                return text;
+            }
             string s = match.Groups[1].Value;
-            return Regex.Replace(SrcText, "^(.+?\r?\n)(?:.|\n)+?(\r?\n.+?)[\r\n]*$", "$1" + s + "$2");
+            return Regex.Replace(SrcText, "^(.+?\r?\n)(?:.|\n)+?(\r?\n.+?)[\r\n]*$", "${1}" + s.Replace("$", "$$") + "${2}");
         }
         public string GetJsonQuery(string text, string lang)
         {

@@ -40,9 +40,12 @@ namespace TempMatchApp.Tests
             TestImages.Page(dir, "a.jpg", new Point(30, 40), ImageFormat.Jpeg);
             TestImages.Page(dir, "b.jpg", new Point(50, 30), ImageFormat.Jpeg);
             TestImages.Page(dir, "c.jpg", null, ImageFormat.Jpeg);
-            // Four channels against the template's three: OpenCV refuses the pair.
+            // Four channels against the template's three: matched without the alpha.
             TestImages.Page(dir, "d.png", new Point(40, 60), ImageFormat.Png, PixelFormat.Format32bppArgb);
             File.WriteAllText(Path.Combine(dir, "e.txt"), "no image");
+            // Narrower and taller than the template: OpenCV refuses the pair.
+            using (var strip = new Bitmap(10, 100))
+                strip.Save(Path.Combine(dir, "f.png"), ImageFormat.Png);
             var roi = TestImages.Roi;
             SettingData.XmlFile = Path.Combine(TestImages.NewDir(), "Settings.xml");
             SettingData.Serialize(SettingData.XmlFile, new SettingData()
@@ -61,21 +64,21 @@ namespace TempMatchApp.Tests
                     var grid = (DataGridView)form.Controls.Find("dataGridView1", true).Single();
                     var tools = (ToolStrip)form.Controls.Find("toolStrip1", true).Single();
                     var items = (BindingList<ItemData>)grid.DataSource;
-                    WaitFor(() => items.Count == 5 && items.All(x => x.GetFlag(0x1100, true)));
+                    WaitFor(() => items.Count == 6 && items.All(x => x.GetFlag(0x1100, true)));
 
-                    Assert.Equal(new[] { 200, 200, 200, 200, 0 }, items.Select(x => x.Width));
+                    Assert.Equal(new[] { 200, 200, 200, 200, 0, 10 }, items.Select(x => x.Width));
                     Assert.Equal("Can't Open File.", items[4].Status);
                     Assert.Equal("保存", tools.Items["btnSave"].Text);
                     Assert.NotNull(((PictureBox)form.Controls.Find("pictureBoxRoi", true).Single()).Image);
 
                     tools.Items["btnMatch"].PerformClick();
                     WaitFor(() => items.All(x => x.Status != string.Empty));
-                    Assert.Equal(new[] { "Cropped.", "Cropped.", "Failed.", "Error.", "Can't Open File." }, items.Select(x => x.Status));
-                    Assert.NotEmpty(items[3].Error);
+                    Assert.Equal(new[] { "Cropped.", "Cropped.", "Failed.", "Cropped.", "Can't Open File.", "Error." }, items.Select(x => x.Status));
+                    Assert.NotEmpty(items[5].Error);
 
                     tools.Items["btnSave"].PerformClick();
-                    WaitFor(() => Directory.GetFiles(output).Length == 2);
-                    Assert.Equal(new[] { "a.jpg", "b.jpg" }, Directory.GetFiles(output).Select(Path.GetFileName).OrderBy(x => x));
+                    WaitFor(() => Directory.GetFiles(output).Length == 3);
+                    Assert.Equal(new[] { "a.jpg", "b.jpg", "d.jpg" }, Directory.GetFiles(output).Select(Path.GetFileName).OrderBy(x => x));
 
                     SettingData.Instance.Threshold = 77;
                     form.Close();

@@ -58,6 +58,19 @@ namespace TempMatchApp.Tests
         }
 
         [Fact]
+        public void Matching_FindsTheMarkOfAnOpaquePageWithATemplateThatHasAlpha()
+        {
+            var item = new ItemData() { FilePath = TestImages.Page(TestImages.NewDir(), "p.jpg", new Point(30, 40), ImageFormat.Jpeg) };
+            // GetRoiBmp gives 24 bits a pixel; a new Bitmap of it, 32 with alpha.
+            using (var roi = OpenCV.GetRoiBmp(item.FilePath, TestImages.Roi))
+            using (var template = new Bitmap(roi))
+            {
+                Assert.True(item.Matching(template, 0.9));
+            }
+            Assert.Equal(TestImages.Roi, item.ResRect);
+        }
+
+        [Fact]
         public async Task Preview_CentresTheCropOnTheCanvas()
         {
             var item = MatchAndCrop(TestImages.NewDir())[0];
@@ -92,6 +105,13 @@ namespace TempMatchApp.Tests
             }
             // EXIF goes into JPEG files only.
             Assert.False(item.WriteExif(output));
+
+            // Into the source folder as the same format: the source is read before it is replaced.
+            item.SaveImage(dir, SettingData.Instance);
+            using (var bmp = new Bitmap(item.FilePath))
+            {
+                Assert.Equal(new Size(220, 160), bmp.Size);
+            }
         }
 
         [Fact]

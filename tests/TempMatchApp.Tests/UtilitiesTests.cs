@@ -95,17 +95,21 @@ namespace TempMatchApp.Tests
                 Translate.Domain = server.Url;
                 var translate = new Translate() { DstLang = "de" };
 
-                var block = translate.GetTransText("Head\nOne \"quoted\"\nTwo\tthree\nTail");
-                Assert.Equal("Head\nde: One \"quoted\"\nde: Two\tthree\nTail", block.Replace("\r\n", "\n"));
+                var block = translate.GetTransText("Head\nOne \"quoted\" for $1\nTwo\tthree\nTail");
+                Assert.Equal("Head\nde: One \"quoted\" for $1\nde: Two\tthree\nTail", block.Replace("\r\n", "\n"));
+                Assert.Equal("de: One line", translate.GetTransText("One line"));
 
                 var sections = translate.GetTransText2("●First\nSecond\n●Third\n■");
                 Assert.Equal("de: ●First\nde: Second\nde: ●Third\n■", sections.Replace("\r\n", "\n"));
 
                 Translate.Cache.Clear();
                 Assert.Equal("A\nde: B\nC", translate.GetTransText("A\nB\nC", true).Replace("\r\n", "\n"));
-                Assert.Equal("A\nde: B\nC", translate.GetTransText("X\nY\nZ", true).Replace("\r\n", "\n"));
-                Assert.Equal("X\nde: Y\nZ", translate.GetTransText("X\nY\nZ").Replace("\r\n", "\n"));
+                Assert.Equal("X\nde: Y\nZ", translate.GetTransText("X\nY\nZ", true).Replace("\r\n", "\n"));
             }
+            // With the service gone, only a cached text still comes back translated.
+            var cached = new Translate() { DstLang = "de" };
+            Assert.Equal("A\nde: B\nC", cached.GetTransText("A\nB\nC", true).Replace("\r\n", "\n"));
+            Assert.Equal("A\nB\nC", cached.GetTransText("A\nB\nC"));
         }
     }
 }
