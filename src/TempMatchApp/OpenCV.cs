@@ -200,8 +200,8 @@ namespace TempMatchApp
             ep.Dispose();
         }
 
-        //「mineType」で指定されたMIMEタイプの画像コーデック情報をimpCodecs配列から探して返す
-        private static ImageCodecInfo GetEncoderInfo(string mineType)
+        //「mimeType」で指定されたMIMEタイプの画像コーデック情報をエンコーダ配列から探して返す
+        private static ImageCodecInfo GetEncoderInfo(string mimeType)
         {
             //GDI+ に組み込まれたイメージ エンコーダに関する情報を取得
             ImageCodecInfo[] encoders = ImageCodecInfo.GetImageEncoders();
@@ -209,7 +209,7 @@ namespace TempMatchApp
             {
                 // Compares exactly with the MIME string and returns the first matching encoder. It
                 // returns null when none is installed.
-                if (encoder.MimeType == mineType)
+                if (encoder.MimeType == mimeType)
                 {
                     return encoder;
                 }
