@@ -139,13 +139,13 @@ namespace TempMatchApp
             // re-read on every call.
             if (jpnLines == null)
             {
-                jpnLines = getLines("Japanese");
+                jpnLines = ReadLines("Japanese");
             }
             if (engLines == null)
             {
-                engLines = getLines("English");
+                engLines = ReadLines("English");
             }
-            curLines = getLines(language);
+            curLines = ReadLines(language);
             // A missing or unreadable language file yields an empty table, so false means no
             // translation is available.
             return curLines.Length > 0;
@@ -175,7 +175,7 @@ namespace TempMatchApp
         /// </summary>
         /// <param name="language"></param>
         /// <returns></returns>
-        public string[] getLines(string language)
+        public string[] ReadLines(string language)
         {
             // Every failure, including a missing file, returns an empty array, never null.
             try
