@@ -198,7 +198,7 @@ namespace TempMatchApp
             try
             {
                 // Any type other than 1 selects the MIT text.
-                var fileName = type == 1 ? "Apatch2" : "MIT";
+                var fileName = type == 1 ? "Apache2" : "MIT";
                 var src = File.ReadAllText(Path.Combine(LicDir, $"{fileName}.txt"), Encoding.UTF8);
 
                 var curLang = GetLicense(src, language);
