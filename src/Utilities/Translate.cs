@@ -1021,7 +1021,7 @@ namespace Utilities
             }
         }
 
-        internal static string bl(int num, int min, int max)
+        internal static string GetRandomString(int num, int min, int max)
         {
             var rand = new Random();
             string result = string.Empty;
