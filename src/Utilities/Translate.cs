@@ -33,7 +33,6 @@ namespace Utilities
         static Translate()
         {
             cacheDict = new Dictionary<string, string>();
-            langDict = new Dictionary<string, string>();
             langDict = GetLangDict();
         }
 
