@@ -111,7 +111,7 @@ namespace TempMatchApp
         {
             try
             {
-                using (var image = global::System.Drawing.Image.FromFile(FilePath))
+                using (var image = Image.FromFile(FilePath))
                 {
                     Width = image.Width;
                     Height = image.Height;
@@ -174,7 +174,7 @@ namespace TempMatchApp
         /// </summary>
         public Bitmap GetImage(int w, int h, int x, int y)
         {
-            using (var image = global::System.Drawing.Image.FromFile(FilePath))
+            using (var image = Image.FromFile(FilePath))
             {
                 var bmp = new Bitmap(w, h, PixelFormat.Format32bppArgb);
                 var offset = GetOffsetPoint(w, h, x, y);
@@ -397,7 +397,7 @@ namespace TempMatchApp
         /// </summary>
         public Bitmap GetImage(SettingData data)
         {
-            using (var image = System.Drawing.Image.FromFile(FilePath))
+            using (var image = Image.FromFile(FilePath))
             {
                 var bitmap = new Bitmap(data.Width, data.Height, PixelFormat.Format32bppArgb);
                 var color = data.GetColor();
