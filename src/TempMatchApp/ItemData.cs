@@ -374,7 +374,7 @@ namespace TempMatchApp
             var imageFormat = (stgs.Format == "BMP") ? ImageFormat.Bmp :
                               (stgs.Format == "GIF") ? ImageFormat.Gif :
                               (stgs.Format == "TIFF") ? ImageFormat.Tiff :
-                              (stgs.Format == "PNG") ? ImageFormat.Png : null as ImageFormat;
+                              (stgs.Format == "PNG") ? ImageFormat.Png : null;
             using (var image = GetImage(data))
             {
                 if (File.Exists(path))
