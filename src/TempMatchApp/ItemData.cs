@@ -200,11 +200,7 @@ namespace TempMatchApp
         /// </summary>
         public Point GetOffsetPoint(SettingData data, float scale = 1.0f)
         {
-            int w = data.Width;
-            int h = data.Height;
-            int x = data.OffsetX;
-            int y = data.OffsetY;
-            return GetOffsetPoint(w, h, x, y);
+            return GetOffsetPoint(data.Width, data.Height, data.OffsetX, data.OffsetY);
         }
         /// <summary>
         /// Centres the crop area on a w×h canvas, moves it by (x, y), and returns where the full
