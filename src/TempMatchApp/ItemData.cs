@@ -232,7 +232,7 @@ namespace TempMatchApp
         }
         #endregion
 
-        #region 
+        #region 切り抜き範囲の計算
         //リストから切り抜き画像の矩形を決める。
         public static void Calculate(List<ItemData> list)
         {
