@@ -63,7 +63,7 @@ namespace TempMatchApp
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        static void Application_ThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
+        static void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
         {
             try
             {
@@ -80,7 +80,7 @@ namespace TempMatchApp
         static void ShowError(Form form, Exception ex)
         {
             // A null form yields a message box with no owner window.
-            MessageBox.Show((IWin32Window)form, ex.Message, Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            MessageBox.Show(form, ex.Message, Title, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
     }
 
