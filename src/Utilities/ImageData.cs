@@ -145,7 +145,7 @@ namespace Utilities
         /// <summary>
         /// スケールした画像を取得します。
         /// </summary>
-        /// <param name="image">元の画像</param>
+        /// <param name="img">元の画像</param>
         /// <param name="size">スケール基準のサイズ</param>
         /// <returns></returns>
         public static Image GetScaleImage(Image img, Size size, float rate = 1.5f)
@@ -171,7 +171,7 @@ namespace Utilities
         /// <summary>
         /// スケールした画像を取得します。
         /// </summary>
-        /// <param name="image">元の画像</param>
+        /// <param name="img">元の画像</param>
         /// <param name="scale">スケール</param>
         /// <returns></returns>
         public static Image GetScaleImage(Image img, float scale)
